@@ -1,8 +1,3 @@
-using SelvaVia.IME_SERVERs;
-using SelvaVia.Models;
-using SelvaVia.UserSynergy;
-using SelvaVia.Windows;
-using SelvaVia.Windows.HandleWindows;
 using Microsoft.Shell;
 using RisCaptureLib;
 using System;
@@ -147,7 +142,7 @@ $ ¥ € $ ¢ £ ₩
         public static SC_Chat SC_Log { get; set; }
         public static Dict dict { get; set; }
         public static MainWindow mw { get; set; }
-        public static DictWindow dw { get; set; }
+        public static DicViewWindow dw { get; set; }
         public static CandidateListWindow cw { get; set; }
         public static CandidateWindowViewModel cwd { get; set; }
         public static Thesaurus thesaurus { get; set; }
@@ -197,7 +192,7 @@ $ ¥ € $ ¢ £ ₩
             }
             catch (Exception)
             {
-                dw = new DictWindow();
+                dw = new DicViewWindow();
                 dw.Show();
                 dw.Activate();
             }
@@ -284,6 +279,8 @@ $ ¥ € $ ¢ £ ₩
         private async Task initData()
         {
             CreateDictFolder();
+            dict = new Dict();
+            dict.initDict();
             FBResource.GetAllList();
             cwd = new CandidateWindowViewModel();
             thesaurus = new Thesaurus();

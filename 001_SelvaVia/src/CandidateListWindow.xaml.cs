@@ -355,13 +355,13 @@ namespace SelvaVia
 
         private void to_next_index_button_click(object sender, RoutedEventArgs e)
         {
-            // Next uses 38 and previous uses 40; these codes go to ChangeRange unchanged.
-            App.cwd.ChangeRange(38);
+            // Next uses 40 and previous uses 38, as ChangeRange reads them.
+            App.cwd.ChangeRange(40);
         }
 
         private void to_pre_index_button_click(object sender, RoutedEventArgs e)
         {
-            App.cwd.ChangeRange(40);
+            App.cwd.ChangeRange(38);
 
         }
 

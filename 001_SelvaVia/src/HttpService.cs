@@ -10,7 +10,6 @@ using System.Threading;
 using System.Net;
 using SelvaVia.UserInfo;
 using System.Windows;
-using SelvaVia.Controller;
 
 namespace SelvaVia
 {
@@ -18,7 +17,7 @@ namespace SelvaVia
     {
 
         int test = 1;
-        private const String baseUri = "https://203.0.113.10:443/api";
+        private static readonly String baseUri = System.Configuration.ConfigurationManager.AppSettings["ApiBaseUri"] ?? "https://203.0.113.10:443/api";
         private static readonly HttpClient client = new HttpClient();
 
         private Dictionary<string, string> baseDict = new Dictionary<string, string>() {

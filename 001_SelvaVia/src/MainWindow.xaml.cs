@@ -14,10 +14,6 @@ using System.Threading.Tasks;
 
 using MahApps.Metro.Controls;
 
-using SelvaVia.Common;
-using SelvaVia.Core;
-using SelvaVia.FuHao;
-using SelvaVia.Resources;
 using RisCaptureLib;
 using System.Diagnostics;
 using Microsoft.Win32;
@@ -139,17 +135,17 @@ namespace SelvaVia
             App.settings.IsShowICON = false;
         }
 
-        private void show_dict(object sender, EventArgs e)
+        internal void show_dict(object sender, EventArgs e)
         {
             this.ToDicWin(null, null);
         }
 
-        private void show_kb(object sender, EventArgs e)
+        internal void show_kb(object sender, EventArgs e)
         {
             this.vKeyBoardButton_Click(null, null);
         }
 
-        private void show_cutscreen(object sender, EventArgs e)
+        internal void show_cutscreen(object sender, EventArgs e)
         {
             this.get_screen_shot_button_click(null, null);
         }
@@ -227,7 +223,7 @@ namespace SelvaVia
         }
         private void ThreadStartingPoint()
         {
-            App.dw = new DictWindow();
+            App.dw = new DicViewWindow();
             try
             {
                 System.Windows.Threading.Dispatcher.Run();
@@ -425,7 +421,7 @@ namespace SelvaVia
         }
 
         private void ToDicWin(object sender, RoutedEventArgs e) {
-            if (App.ShowWindow(typeof(DictWindow).Name)){
+            if (App.ShowWindow(typeof(DicViewWindow).Name)){
                 return;
             }
 
@@ -579,7 +575,7 @@ namespace SelvaVia
             };
             screen_shot_bmp = bmp;
             screen_shot_win = win;
-            double scaling = Config.Scaling;
+            double scaling = DisplaySettings.Scaling;
 
             Canvas canvas = new Canvas
             {

@@ -40,6 +40,7 @@ namespace SelvaVia
         /// </summary>
         void UpdateTextReplaceList()
         {
+            App.thesaurus.SaveTRD();
             var tmp = TextReplaceDict;
 
             TextReplaceDict = null;

@@ -30,9 +30,9 @@ namespace SelvaVia
                 {
                     // result is indexed by step, and only its first nTab slots are read.
                     App.settings.IsShowBothTCAndRM = result[0];
-                    App.settings.IsShowDictExplanation = result[1];
-                    App.settings.IsMixdInput = result[2];
-                    App.settings.IsAllowHanyupinyinAsInput = result[3];
+                    App.settings.IsMixdInput = result[1];
+                    App.settings.IsAllowHanyupinyinAsInput = result[2];
+                    App.settings.IsShowDictExplanation = result[3];
                     App.settings.NotifyBaseSettings();
                     Close();
                 }
@@ -64,6 +64,8 @@ namespace SelvaVia
             InitializeComponent();
             // Lets the FlipView's SelectedIndex binding find Index.
             this.DataContext = this;
+            // Shows the first step's text.
+            Index = 0;
         }
 
         private void EnableButtonClick(object sender, RoutedEventArgs e)

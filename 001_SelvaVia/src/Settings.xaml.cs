@@ -1,4 +1,3 @@
-using SelvaVia.reg;
 using MahApps.Metro.Controls;
 using System;
 using System.Threading.Tasks;

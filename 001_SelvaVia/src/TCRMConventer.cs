@@ -209,6 +209,7 @@ namespace SelvaVia
 
         public static void setRules(List<Tuple<string, string, string>> _rules)
         {
+            rules = _rules;
         }
 
         public static void testfun()
@@ -317,7 +318,7 @@ namespace SelvaVia
                     if (input.StartsWith(tmp.Item1) == true)
                     {
                         int lenthNeedToMove = tmp.Item1.Length + 1;
-                        if (lenthNeedToMove < input.Length && input[lenthNeedToMove] == 'a')
+                        if (lenthNeedToMove <= input.Length && input[lenthNeedToMove - 1] == 'a')
                             res += tmp.Item3;
                         else
                         {

@@ -3,18 +3,18 @@ using System.Windows;
 namespace SelvaVia
 {
     /// <summary>
-    /// Both members return null for any input.
+    /// The conversions of TCRMConventer under other names.
     /// </summary>
     public static class TcRmInterConventer
     {
         public static string ToRM(string input)
         {
-            return null;
+            return TCRMConventer.ConvertToRM(input);
         }
 
         public static string ToTC(string input)
         {
-            return null;
+            return TCRMConventer.ConvertToTC(input);
         }
     }
 }

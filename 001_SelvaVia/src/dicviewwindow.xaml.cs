@@ -206,7 +206,7 @@ namespace SelvaVia {
             System.Windows.Media.Animation.DoubleAnimation animation = this.width_sb.Children[0] as System.Windows.Media.Animation.DoubleAnimation;
             System.Windows.Media.Animation.Storyboard.SetTargetName(animation, name);
             animation.To = n;
-            this.width_sb.Begin();
+            this.width_sb.Begin(this);
         }
         
         private void show_dict_settings_button_click(object sender, System.Windows.RoutedEventArgs e) {

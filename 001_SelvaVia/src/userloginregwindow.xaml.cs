@@ -125,7 +125,11 @@ namespace SelvaVia
             
             this.IsEnabled = true;
             if (user != null)
+            {
+                App.settings.CurrentUser = new UserInfo.UserInfo { userID = user.number, mobile = user.phone_number, name = user.DisplayName };
+                App.settings.Save();
                 this.Close();
+            }
         }
         private void Window_KeyDown(object sender, KeyEventArgs e)
         {

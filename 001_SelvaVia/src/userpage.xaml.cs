@@ -1,4 +1,3 @@
-using SelvaVia.reg;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -37,7 +36,7 @@ namespace SelvaVia
                 App.settings.CurrentUser = null;
                 return;
             }
-            var win = new RegAndLoginWindow();
+            var win = new UserLoginRegWindow();
             App.SetOwnerWinToSettings(win);
             win.Show();
         }

@@ -12,6 +12,7 @@ using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
 using System.Windows.Controls;
 using MahApps.Metro.Controls;
+using SelvaVia;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 

@@ -1,7 +1,7 @@
 using FBLanguageLib;
 using Xunit;
 
-namespace SelvaVia.Tests
+namespace FBLanguageLib.Tests
 {
     public class FBLanguageLibTests
     {

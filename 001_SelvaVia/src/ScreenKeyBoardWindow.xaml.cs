@@ -1,0 +1,30 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+
+namespace SelvaVia
+{
+    /// <summary>
+    /// 屏幕键盘：按键文字经输入法客户端输入到当前程序
+    /// </summary>
+    public partial class ScreenKeyBoardWindow : Window
+    {
+        public ScreenKeyBoardWindow()
+        {
+            InitializeComponent();
+            Name = "ScreenKeyBoardWindow";
+        }
+
+        private void win_Loaded(object sender, RoutedEventArgs e)
+        {
+            // WS_EX_NOACTIVATE, as OtherInputWindow: a click keeps the focus in the application being typed into.
+            OtherInputWindow.SetWindowLong(new WindowInteropHelper(this).Handle, -20, (IntPtr)0x08000000);
+        }
+
+        private void Key_Click(object sender, RoutedEventArgs e)
+        {
+            App.FBSV.SentScreenKB((sender as Button).Content.ToString());
+        }
+    }
+}
