@@ -121,7 +121,6 @@ $ ¥ € $ ¢ £ ₩
             {
                 var application = new App();
 
-                application.InitializeComponent();
                 application.Run();
 
                 // Allow single instance code to perform cleanup operations
@@ -205,6 +204,8 @@ $ ¥ € $ ¢ £ ₩
 
         public App()
         {
+            // App.xaml 的资源要先载入，设置随后写入的候选字号、字体和语言才不会被它替换
+            InitializeComponent();
             init_settings();
             init_ime_server();
             initDataAsync();
@@ -279,13 +280,13 @@ $ ¥ € $ ¢ £ ₩
         private async Task initData()
         {
             CreateDictFolder();
-            dict = new Dict();
-            dict.initDict();
             FBResource.GetAllList();
             cwd = new CandidateWindowViewModel();
             thesaurus = new Thesaurus();
             thesaurusPresenter.init();
             initIast();
+            dict = new Dict();
+            dict.initDict();
             await thesaurusPresenter.GetAllCategories();
 
             if (settings.IsUserLogin)

@@ -347,7 +347,7 @@ namespace SelvaVia
                 return isShowMainWindow;
             }
             // Requests to show are ignored while the user preference is off. Hiding always applies
-            // and hides the main window when it exists.
+            // and hides the main window when it exists; showing shows it.
             set
             {
                 if (value)
@@ -364,6 +364,10 @@ namespace SelvaVia
                 if (!value)
                 {
                     App.mw.HideWin_Dispatcher();
+                }
+                else
+                {
+                    App.mw.ShowWin_Dispatcher();
                 }
             }
         }

@@ -196,7 +196,7 @@ namespace SelvaVia
             this.Width = App.settings.IconWinWidth;
             this.Left = MaxWinLeft;
             this.Top = MaxWinTop;
-            update_button.Content = "";
+            update_button.Content = "update";
 
             this.maxWorkHeight = SystemParameters.WorkArea.Size.Height;
 
@@ -242,6 +242,9 @@ namespace SelvaVia
 
         public void HideWin_Dispatcher()
         {
+            this.Dispatcher.BeginInvoke(new Action(() => {
+                this.Hide();
+            }));
             this.Dispatcher.BeginInvoke(new Action(() => {
                 App.HideWindow(typeof(ScreenKeyBoardWindow).Name);
             }));

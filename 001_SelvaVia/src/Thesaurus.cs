@@ -46,7 +46,7 @@ namespace SelvaVia
                 catch { return null; }
             }
         }
-        System.Windows.Threading.DispatcherTimer save_lru_tmer = new DispatcherTimer() { Interval = new TimeSpan(1, 0, 0) };
+        System.Windows.Threading.DispatcherTimer save_lru_tmer = new DispatcherTimer(DispatcherPriority.Background, System.Windows.Application.Current.Dispatcher) { Interval = new TimeSpan(1, 0, 0) };
         public Thesaurus()
         {
             for (var i = 0; i < 50; i++) tmpList[i] = new CandidateItem();

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -318,9 +319,9 @@ namespace UnInstallBrivonorInput
             }
             catch (Exception)
             {
-                // A failed delete makes the click handler show the restart message instead of
-                // closing.
-                isNormalClose = false;
+                // 本程序（uninstall.exe）运行中删不掉，只剩它时仍算完成，退出后由 Window_Closing 删除文件夹；
+                // 还有别的文件删不掉时显示重启的提示
+                isNormalClose = Directory.GetFiles(app_path, "*", SearchOption.AllDirectories).All(f => f.Equals(Process.GetCurrentProcess().MainModule.FileName, StringComparison.OrdinalIgnoreCase));
             }
 
 
