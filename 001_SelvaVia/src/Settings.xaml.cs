@@ -35,6 +35,7 @@ namespace SelvaVia
             ((DoubleAnimation)ZoomIn.Children[0]).To = n;
             ZoomIn.Begin();
             await Task.Delay(500);
+            this.Top = n;
             ZoomIn.Stop();
         }
         private void win_Closing(object sender, System.ComponentModel.CancelEventArgs e)

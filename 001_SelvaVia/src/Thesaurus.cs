@@ -128,7 +128,7 @@ namespace SelvaVia
                 RecentlyInputDict[input] = tmp;
             }
             tmp.list.RemoveAll(x => x.RM == item.RM);
-            tmp.list.Insert(0, item);
+            tmp.list.Insert(0, new CandidateItem() { RM = item.RM, TC = item.TC });
             if (tmp.list.Count > 5) tmp.list.RemoveAt(tmp.list.Count - 1);
         }
         #endregion
