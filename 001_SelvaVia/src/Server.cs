@@ -24,7 +24,7 @@ namespace SelvaVia
     }
     class Server
     {
-        static readonly string update_url = $"http://www.update-server.example/api/input/update?version={App.version}";
+        static readonly string update_url = $"{System.Configuration.ConfigurationManager.AppSettings["UpdateUri"] ?? "http://www.update-server.example/api/input/update"}?version={App.version}";
         public static update_data GetUpdateData()
         {
             string data = null;

@@ -1,7 +1,8 @@
 // Stand-in for the word-library/account/update server that 001_SelvaVia's HttpService calls (its
 // address is ApiBaseUri in 001_SelvaVia/App.config). It answers the calls the program makes, keeps
 // codes, users, private word libraries, texts and feedback in memory, reads the system word libraries
-// from sampledata.json and the version and FTP host from appsettings.json. SMS codes go to the console.
+// from sampledata.json and the version and FTP host from appsettings.json, and serves update files from
+// update/ beside it. SMS codes go to the console.
 // Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
 using System.Collections.Concurrent;
 using System.Text.Encodings.Web;
@@ -121,5 +122,25 @@ Post("/UserApi/uploadTextInfo", b =>
     return Ok("texts saved");
 });
 Post("/UserApi/downloadTextInfo", b => new Dictionary<string, string> { ["txtList"] = texts.GetValueOrDefault((string)b["userID"], "[]") });
+
+// The update popup's check (Server.GetUpdateData): data only when WinVersion's version is newer than the query's.
+app.MapGet("/api/input/update", (string version) =>
+{
+    var v = Section("WinVersion");
+    var newer = Version.Parse(v["version"]) > (Version.TryParse(version, out var asked) ? asked : new Version());
+    return new
+    {
+        status = true,
+        message = newer ? $"version {v["version"]} is released" : "no newer version",
+        code = 200,
+        data = newer ? new { UpdateFile = v["updateAddr"], Version = v["version"], Introduction = $"SelvaVia {v["version"]}", InstallFile = Path.GetFileName(v["updateAddr"]) } : null,
+    };
+});
+// The files that both update paths download (WinVersion's updateAddr), from the folder update/ beside the stand-in.
+app.MapGet("/update/{name}", (string name) =>
+{
+    var path = Path.Combine(AppContext.BaseDirectory, "update", name);
+    return File.Exists(path) ? Results.File(path, "application/octet-stream") : Results.NotFound();
+});
 
 app.Run();
