@@ -190,24 +190,24 @@ namespace SelvaVia_Installer
         }
 
         /// <summary>
-        /// All four deletes share one try block, so once one of them throws, the deletes after it
-        /// are skipped.
+        /// A missing key is passed over, so each of the four deletes runs even when an earlier
+        /// key is already gone; any other error skips the deletes after it.
         /// </summary>
         private void reg_uninstall()
         {
             RegistryKey reg = Registry.LocalMachine;
             string subkey1 = @"SOFTWARE\Microsoft\CTF\TIP\{D2291A80-84D8-4641-9AB2-BDD1472C846B}\LanguageProfile";
             string clsidkey = @"CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
-            string clsidkeywowv4 = @"WOW6432Node\CLSID\{D2291A80-84D8············-4641-9AB2-BDD1472C846B}";
-            string clsidkeyv8 = @"SOFTWARE\CLASSES\CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
-            string clsidkeywowv8 = @"SOFTWARE\CLASSES\WOW6432Node\CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
+            string clsidkeywowv4 = @"WOW6432Node\CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
+            string clsidkeyv8 = @"SOFTWARE\CLASSES\CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
+            string clsidkeywowv8 = @"SOFTWARE\CLASSES\WOW6432Node\CLSID\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
              
             RegistryKey clsidreg = Registry.ClassesRoot;
             try {
-                clsidreg.DeleteSubKeyTree(clsidkey);
-                clsidreg.DeleteSubKeyTree(clsidkeywowv4);
-                reg.DeleteSubKeyTree(clsidkeyv8);
-                reg.DeleteSubKeyTree(clsidkeywowv8);
+                clsidreg.DeleteSubKeyTree(clsidkey, false);
+                clsidreg.DeleteSubKeyTree(clsidkeywowv4, false);
+                reg.DeleteSubKeyTree(clsidkeyv8, false);
+                reg.DeleteSubKeyTree(clsidkeywowv8, false);
             }
             catch
             {
@@ -261,6 +261,11 @@ namespace SelvaVia_Installer
                         subreg.Close();
                         break;
                     }
+                    subk2.Close();
+                }
+                if (!isComplete)
+                {
+                    subreg.Close();
                 }
             }
             rootkey.Close();
@@ -309,8 +314,10 @@ namespace SelvaVia_Installer
         {
             RegistryKey reg = Registry.LocalMachine;
             string path = @"c:\Program Files\SelvaVia\selvavia.exe";
-            reg.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true).SetValue(AppName, path);
-            RegistryKey addremove = reg.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true).CreateSubKey(AppName);
+            RegistryKey run = reg.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
+            run.SetValue(AppName, path);
+            RegistryKey uninstall = reg.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true);
+            RegistryKey addremove = uninstall.CreateSubKey(AppName);
             addremove.SetValue("DisplayIcon", @"c:\Program Files\SelvaVia\logo.ico");
             addremove.SetValue("DisplayName", @"梵语巴利语输入法");
             addremove.SetValue("DisplayVersion",new Version(2,0,0,0));
@@ -318,6 +325,9 @@ namespace SelvaVia_Installer
             addremove.SetValue("InstallLocation", @app_path);
             addremove.SetValue("InstallSource", @app_path);
             addremove.SetValue("UninstallString", @"c:\Program Files\SelvaVia\uninstall.exe");
+            addremove.Close();
+            uninstall.Close();
+            run.Close();
             reg.Close();
         }
 
