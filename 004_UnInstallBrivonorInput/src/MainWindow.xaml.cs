@@ -55,23 +55,23 @@ namespace UnInstallBrivonorInput
             var l_reg = "SOFTWARE\\Microsoft\\CTF\\TIP\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}\\LanguageProfile";
             var c_reg = "CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
             var c_reg6 = "WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
-            var m_reg = "SOFTWARE\\CLASSES\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
-            var m_reg6 = "SOFTWARE\\CLASSES\\WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
+            var m_reg = "SOFTWARE\\CLASSES\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
+            var m_reg6 = "SOFTWARE\\CLASSES\\WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
 
             //清理输入法注册表信息
             RegistryKey root = Registry.ClassesRoot;
 
 
-            // All four deletions share one try, so the first one that throws, for example on a
-            // missing key, skips the rest of the block.
+            // A missing key is passed over, so each deletion runs even when an earlier key is
+            // already gone; any other error still skips the rest of the block.
             try
             {
 
-                root.DeleteSubKeyTree(c_reg);
-                root.DeleteSubKeyTree(c_reg6);
+                root.DeleteSubKeyTree(c_reg, false);
+                root.DeleteSubKeyTree(c_reg6, false);
 
-                hklm.DeleteSubKeyTree(m_reg);
-                hklm.DeleteSubKeyTree(m_reg6);
+                hklm.DeleteSubKeyTree(m_reg, false);
+                hklm.DeleteSubKeyTree(m_reg6, false);
             }
             catch
             {
@@ -157,8 +157,8 @@ namespace UnInstallBrivonorInput
             var l_reg = "SOFTWARE\\Microsoft\\CTF\\TIP\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}\\LanguageProfile";
             var c_reg = "CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
             var c_reg6 = "WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
-            var m_reg = "SOFTWARE\\CLASSES\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
-            var m_reg6 = "SOFTWARE\\CLASSES\\WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B";
+            var m_reg = "SOFTWARE\\CLASSES\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
+            var m_reg6 = "SOFTWARE\\CLASSES\\WOW6432Node\\CLSID\\{D2291A80-84D8-4641-9AB2-BDD1472C846B}";
 
             //清理输入法注册表信息
             RegistryKey root = Registry.ClassesRoot;
@@ -167,11 +167,11 @@ namespace UnInstallBrivonorInput
             try
             {
 
-                root.DeleteSubKeyTree(c_reg);
-                root.DeleteSubKeyTree(c_reg6);
+                root.DeleteSubKeyTree(c_reg, false);
+                root.DeleteSubKeyTree(c_reg6, false);
 
-                hklm.DeleteSubKeyTree(m_reg);
-                hklm.DeleteSubKeyTree(m_reg6);
+                hklm.DeleteSubKeyTree(m_reg, false);
+                hklm.DeleteSubKeyTree(m_reg6, false);
             }
             catch
             {
@@ -232,8 +232,13 @@ namespace UnInstallBrivonorInput
                         subkey1.Close();
                         break;
                     }
+                    subkey2.Close();
 
 
+                }
+                if (!isdel)
+                {
+                    subkey1.Close();
                 }
 
 
@@ -255,9 +260,12 @@ namespace UnInstallBrivonorInput
             // call throws, does not stop the other entries from being removed.
             try
             {
-                hklm.OpenSubKey(
+                using (RegistryKey key = hklm.OpenSubKey(
                     @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true
-                    ).DeleteSubKey(AppName);
+                    ))
+                {
+                    key.DeleteSubKey(AppName);
+                }
             }
             catch
             {
@@ -267,10 +275,13 @@ namespace UnInstallBrivonorInput
 
             try
             {
-                hklm.OpenSubKey(
+                using (RegistryKey key = hklm.OpenSubKey(
                     @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall",
                     true
-                    ).DeleteSubKey(AppName);
+                    ))
+                {
+                    key.DeleteSubKey(AppName);
+                }
             }
             catch
             {
@@ -281,10 +292,13 @@ namespace UnInstallBrivonorInput
             // Run entries are values, not keys, so DeleteValue is used here.
             try
             {
-                hklm.OpenSubKey(
+                using (RegistryKey key = hklm.OpenSubKey(
                     @"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Run",
                     true
-                    ).DeleteValue(AppName);
+                    ))
+                {
+                    key.DeleteValue(AppName);
+                }
 
             }
             catch
@@ -296,9 +310,12 @@ namespace UnInstallBrivonorInput
             try
             {
 
-                hklm.OpenSubKey(
+                using (RegistryKey key = hklm.OpenSubKey(
                     @"Software\Microsoft\Windows\CurrentVersion\Run", true
-                    ).DeleteValue(AppName);
+                    ))
+                {
+                    key.DeleteValue(AppName);
+                }
             }
             catch
             {
@@ -398,11 +415,13 @@ namespace UnInstallBrivonorInput
         {
             if (is_click_uninstall)
             {
-                // Starts a hidden shell that pings once with a 1000 ms timeout as a pause of about
-                // a second, then removes the program folder. It runs only when is_click_uninstall
+                // Starts a hidden shell that pings the local host twice as a pause of about a
+                // second, then removes the program folder. It runs only when is_click_uninstall
                 // is set, and the pause gives this process time to exit so its own files can be
-                // removed.
-                ProcessStartInfo startInfo = new ProcessStartInfo("cmd.exe", "/C ping 1.1.1.1 -n 1 -w 1000 > Nul & rmdir /q /s \"c:\\Program Files\\SelvaVia\"");
+                // removed. The shell starts outside the program folder, which it could not remove
+                // while it is the shell's current folder.
+                ProcessStartInfo startInfo = new ProcessStartInfo("cmd.exe", "/C ping 127.0.0.1 -n 2 > Nul & rmdir /q /s \"c:\\Program Files\\SelvaVia\"");
+                startInfo.WorkingDirectory = Path.GetTempPath();
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.CreateNoWindow = true;
 
