@@ -86,9 +86,9 @@ namespace SelvaVia
             Vector newOffset = new Vector(HorizontalOffset + x, VerticalOffset + y);
 
             // height
-            newOffset.Y = range(newOffset.Y, 0, _totalSize.Height - _screenSize.Height);
+            newOffset.Y = range(newOffset.Y, 0, Math.Max(0, _totalSize.Height - _screenSize.Height));
             // width
-            newOffset.X = range(newOffset.X, 0, _totalSize.Width - _screenSize.Width);
+            newOffset.X = range(newOffset.X, 0, Math.Max(0, _totalSize.Width - _screenSize.Width));
             HorizontalOffset = newOffset.X;
             VerticalOffset = newOffset.Y;
             this.InvalidateArrange();

@@ -220,7 +220,7 @@ $ ¥ € $ ¢ £ ₩
                     () => { return initData(); }
                     );
             }
-            catch (Exception) { }
+            catch (Exception err) { ShowMsg(err.Message); }
             try
             {
                 var success = await auto_update();

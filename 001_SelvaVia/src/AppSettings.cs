@@ -108,7 +108,7 @@ namespace SelvaVia
         [JsonProperty]
         public bool ShowUser { get { return showUser; } set { showUser = value; Notify("ShowUser"); Notify("UserIconVisibility"); } }
         [JsonProperty]
-        public bool ShowKeyBoard { get { return showKeyBoard; } set { showKeyBoard = value; Notify("ShowUser"); Notify("KeyBoardIconVisibility"); } }
+        public bool ShowKeyBoard { get { return showKeyBoard; } set { showKeyBoard = value; Notify("ShowKeyBoard"); Notify("KeyBoardIconVisibility"); } }
         [JsonProperty]
         public bool ShowSettings
         {
@@ -290,7 +290,7 @@ namespace SelvaVia
         /// installed logo is used if the user image file is missing at that moment. Setting
         /// UserImage changes it for every instance.
         /// </summary>
-        static string img = System.IO.File.Exists(Storage.UserImagePath)?Storage.UserImagePath: @"C:\Program Files\selvavia\logo.ico";
+        static string img = System.IO.File.Exists(Storage.UserImagePath)?Storage.UserImagePath: System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.ico");
         public string UserImage
         {
             get

@@ -176,9 +176,10 @@ namespace SelvaVia
                     }
                     catch (Exception ex)
                     {
-                        // Lines that fail here are not added, so they are missing from the error
-                        // count.
+                        // Lines that fail here are added as they are, unchecked, so the error
+                        // count includes them.
                         App.SC_Log.Append(ex.Message);
+                        AllList.Insert(0, ft);
                     }
                 }
             }

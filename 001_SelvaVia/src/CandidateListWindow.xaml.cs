@@ -29,12 +29,11 @@ namespace SelvaVia
         {
            // get the window handle
            var wih = new System.Windows.Interop.WindowInteropHelper(this);
-            // The value passed below replaces the whole extended style; no bits already set on the
-            // window are kept.
+            // The no-activate bit is added to the extended style the window already has.
             var windowHandle = wih.Handle;
 
             // calculate extended window style bits
-            int extendedWindowStyleBits = unchecked((int)0x08000000);
+            int extendedWindowStyleBits = GetWindowLong(windowHandle, -20) | unchecked((int)0x08000000);
 
             // set new style
             SetWindowLong(windowHandle, -20, (IntPtr)extendedWindowStyleBits);
@@ -122,7 +121,7 @@ namespace SelvaVia
             //观察最下面的坐标是否合适
             if (top > h) top = h;
             //观察最右边的坐标是否合适
-            if (left + (ActualWidth) > work_width) left = w - (ActualWidth);
+            if (left + (ActualWidth) > work_width) left = work_width - (ActualWidth);
             //观察最左边的坐标是否合适
             if (left <= 0) left = 0;
             // The three BeginInvoke calls run in the order queued, so Left and Top are set before
@@ -235,7 +234,7 @@ namespace SelvaVia
         /// </summary>
         private void win_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (Left + (ActualWidth) > work_width) Left = w - (ActualWidth);
+            if (Left + (ActualWidth) > work_width) Left = work_width - (ActualWidth);
         }
 
         private void Candidateitem_MouseLeave(object sender, MouseEventArgs e)

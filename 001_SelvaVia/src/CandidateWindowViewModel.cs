@@ -192,7 +192,7 @@ namespace SelvaVia
             string ret = "";
             if (App.settings.InputType == 1)
             {
-                ret += tiancheng_number[i];
+                ret += string.Concat(i.ToString().Select(c => tiancheng_number[c - '0']));
             }
             else
             {

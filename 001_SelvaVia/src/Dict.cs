@@ -172,9 +172,9 @@ namespace SelvaVia
             //读取字典列表和首选项设置
             try
             {
-                // A missing or unreadable settings file leaves an empty dictionary list.
+                // A missing, empty or unreadable settings file leaves an empty dictionary list.
                 string settings_json = File.ReadAllText(App.DictsSettingsPath);
-                DataList = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<DictTableBase>>(settings_json);
+                DataList = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<DictTableBase>>(settings_json) ?? new ObservableCollection<DictTableBase>();
             }
             catch (Exception)
             {
@@ -456,14 +456,14 @@ namespace SelvaVia
         }
 
         /// <summary>
-        /// word and input carry the query to the parameterless task functions.
+        /// word and input hold the last query; each task is handed its own.
         /// </summary>
         string word { get; set; }
         string input { get; set; }
         public async Task<string> GetExplanationAsync(string input)
         {
             word = input;
-            Task<string> task = new Task<string>(new Func<string>(get_explanation));
+            Task<string> task = new Task<string>(() => get_explanation(input));
             task.Start();
             string re = await task;
             return re;
@@ -473,14 +473,14 @@ namespace SelvaVia
         public string GetExplanation(string input)
         {
             word = input;
-            return get_explanation();
+            return get_explanation(input);
         }
 
 
         public async Task<List<string>> GetWordsAsync(string _input)
         {
             input = _input;
-            Task<List<string>> task = new Task<List<string>>(new Func<List<string>>(get_words));
+            Task<List<string>> task = new Task<List<string>>(() => get_words(_input));
             task.Start();
             List<string> re = await task;
             return re;
@@ -489,10 +489,10 @@ namespace SelvaVia
         public List<string> GetWords(string _input)
         {
             input = _input;
-            return get_words();
+            return get_words(_input);
         }
 
-        private List<string> get_words()
+        private List<string> get_words(string input)
         {
             HashSet<string> temp = new HashSet<string>();
 
@@ -520,7 +520,7 @@ namespace SelvaVia
         /// 查询单词释义
         /// </summary>
         /// <returns></returns>
-        private string get_explanation()
+        private string get_explanation(string word)
         {
             if (string.IsNullOrWhiteSpace(word))
                 return null;
@@ -552,8 +552,8 @@ namespace SelvaVia
             // Button sizes follow display scaling, e.g. scaling 1.5 gives "30px" height and
             // "37.5px" width.
             double currentScaling = DisplaySettings.Scaling;
-            string buttonHeight = (currentScaling * 20) + "px";
-            string buttonWidth = (currentScaling * 25) + "px";
+            string buttonHeight = (currentScaling * 20).ToString(System.Globalization.CultureInfo.InvariantCulture) + "px";
+            string buttonWidth = (currentScaling * 25).ToString(System.Globalization.CultureInfo.InvariantCulture) + "px";
             string content = Properties.Resources.head_html;
             HeadHtmlText = content.Replace("button_height", buttonHeight).Replace("button_width", buttonWidth);
         }

@@ -17,7 +17,6 @@ namespace SelvaVia
         Socket serverSocket;
         Task ConnectTask;
         int nClientCount = 0;
-        SocketMsg s_m_g;
 
 
         const string api_input = "IP";
@@ -31,19 +30,14 @@ namespace SelvaVia
 
 
         /// <summary>
-        /// Overwritten on every accept and on every message, so replies, STOP and Deactivate always
-        /// target the client heard from last.
+        /// Overwritten on every accept and on every message, so replies always target the client
+        /// heard from last.
         /// </summary>
         public Socket CurrentClientSocket { get; set; }//此Socket非服务端的Socket，而是客户端的Socket。
 
         public AppSettings settings { get { return App.settings; } }
 
         int myProt = 1337;
-        /// <summary>
-        /// A single Receive reads at most 10000 bytes, which may hold several ';'-separated
-        /// commands.
-        /// </summary>
-        byte[] msg = new byte[10000];
         SC_Chat log = App.SC_Log;
 
         private bool isshow=false;//是否显示输入窗口
@@ -98,6 +92,9 @@ namespace SelvaVia
                 return;
             }
 
+            // Each client reads into its own buffer. A single Receive reads at most 10000 bytes,
+            // which may hold several ';'-separated commands.
+            byte[] msg = new byte[10000];
             while (true)
             {
                 // When Receive returns bytes this slot is overwritten, so the check below only
@@ -113,12 +110,13 @@ namespace SelvaVia
                 catch
                 {
                     // A receive error is handled like an orderly close (Receive returning 0): the
-                    // count drops and this task ends.
+                    // socket is closed, the count drops and this task ends.
                     nRecv = 0;
                 }
 
                 if (nRecv == 0)
                 {
+                    client.Close();
                     client = null;
                     GC.Collect();
                     nClientCount--;
@@ -130,7 +128,7 @@ namespace SelvaVia
 
                 if (msg[0] != 0 && !string.IsNullOrWhiteSpace(message))
                 {
-                    s_m_g = new SocketMsg() { msg = message, socket = client };
+                    var s_m_g = new SocketMsg() { msg = message, socket = client };
                     handleClientMsg(s_m_g);
                 }
             }
@@ -298,9 +296,9 @@ namespace SelvaVia
 
                         case "STOP":
                             {
-                                // Closing the socket makes this client's next Receive fail, which
+                                // Closing the sender's socket makes its next Receive fail, which
                                 // ends its task.
-                                CurrentClientSocket.Close();
+                                client.Close();
                                 break;
                             }
 
@@ -392,9 +390,9 @@ namespace SelvaVia
                                     case "Deactivate":
                                         {
                                             HideGUI();
-                                            // Deactivate also drops the connection, ending that
-                                            // client's receive task.
-                                            CurrentClientSocket.Close();
+                                            // Deactivate also drops the sender's connection,
+                                            // ending that client's receive task.
+                                            client.Close();
                                             break;
                                         }
                                 }

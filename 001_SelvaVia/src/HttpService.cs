@@ -122,7 +122,7 @@ namespace SelvaVia
         {
             if(o != null && o.Data != null)
             {
-                baseHttpParams["token"] = o.Data.token;
+                baseHttpParams["token"] = token = o.Data.token;
                 updateHeader();
             }
         }
@@ -198,13 +198,13 @@ namespace SelvaVia
         public async Task<List<ThesaurusCategory>> GetThesaurusTags()
         {
             var dict = await Get<FBHttp<List<ThesaurusCategory>>>("/thesaurus/gettag", null);
-            return dict.Data;
+            return dict?.Data;
 
         }
         public async Task<List<ThesaurusLanguage>> GetThesaurusLanguage()
         {
             var dict = await Get<FBHttp<List<ThesaurusLanguage>>>("/thesaurus/getlanguage", null);
-            return dict.Data;
+            return dict?.Data;
         }
 
         public async Task<byte[]> GetThesaurus(int lanId, int tagId)
@@ -214,7 +214,7 @@ namespace SelvaVia
             paramList.Add(new KeyValuePair<string, string>("tag", tagId.ToString()));
             var dict = await Get<FBHttp<byte[]>>("/thesaurus/get", paramList);
 
-            return dict.Data;
+            return dict?.Data;
         }
 
 
@@ -427,6 +427,10 @@ namespace SelvaVia
             {
                 // 更新 userInfo
                 App.settings.CurrentUser = await DownloadUserInfo(result["userID"]);
+                if (App.settings.CurrentUser == null)
+                {
+                    return "HTTP Post return null value";
+                }
                 if (result.ContainsKey("ticket"))
                 {
                     App.settings.CurrentUser.ticket = result["ticket"];
@@ -495,7 +499,7 @@ namespace SelvaVia
             var result = await Post<Dictionary<string, string>>(url, dict);
             if (checkResult(result))
             {
-                bool isOK = result.ContainsValue("0");
+                bool isOK = result.TryGetValue("resultCode", out var resultCode) && resultCode == "0";
 
                 if (isOK) return isOK;
 
@@ -646,10 +650,11 @@ namespace SelvaVia
                 request.UseBinary = true;
                 request.KeepAlive = true;
 
-                var fileStream = File.OpenRead(filePath);
-                var ftpStream = request.GetRequestStream();
-                fileStream.CopyTo(ftpStream);
-                ftpStream.Close();
+                using (var fileStream = File.OpenRead(filePath))
+                using (var ftpStream = request.GetRequestStream())
+                {
+                    fileStream.CopyTo(ftpStream);
+                }
 
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                 Console.WriteLine("Upload done: {0}", response.StatusDescription);

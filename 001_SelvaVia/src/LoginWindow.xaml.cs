@@ -25,7 +25,7 @@ namespace SelvaVia
         /// </summary>
         private void login()
         {
-            MessageBox.Show("登录成功" + UIPassWord.Password + " " + UIUserName.Text);
+            MessageBox.Show("登录成功" + " " + UIUserName.Text);
         }
 
         /// <summary>

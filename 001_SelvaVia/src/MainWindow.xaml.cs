@@ -79,7 +79,7 @@ namespace SelvaVia
             notifyIcon.Text = "SelvaVia";
             try
             {
-                notifyIcon.Icon = new System.Drawing.Icon(@"C:\Program Files\SelvaVia\logo.ico");
+                notifyIcon.Icon = new System.Drawing.Icon(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.ico"));
             }
             catch { }
             notifyIcon.Visible = App.settings.IsShowICON;
@@ -472,7 +472,7 @@ namespace SelvaVia
             WindowInteropHelper wih = new WindowInteropHelper(this);
             IntPtr hWnd = wih.Handle;
             int GWL_EXSTYLE = -20;
-            SetWindowLong(hWnd, GWL_EXSTYLE, new IntPtr(0x08000000));
+            SetWindowLong(hWnd, GWL_EXSTYLE, new IntPtr(CandidateListWindow.GetWindowLong(hWnd, GWL_EXSTYLE) | 0x08000000));
         }
 
         private async void win_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -758,7 +758,18 @@ namespace SelvaVia
             this.update_content_text.Text = "downloading..";
             Task task = new Task(update_app);
             task.Start();
-            await task;
+            try
+            {
+                await task;
+            }
+            catch (Exception err)
+            {
+                // A failed download leaves the popup usable and says why.
+                UpdateRing.Visibility = System.Windows.Visibility.Hidden;
+                update_pop_main_grid.IsEnabled = true;
+                this.update_content_text.Text = err.Message;
+                return;
+            }
 
             await Task.Delay(1000);
 
@@ -776,8 +787,10 @@ namespace SelvaVia
 
         private static void update_app()
         {
-            System.Net.WebClient webClient = new System.Net.WebClient();
-            webClient.DownloadFile(App.update_url, update_rar_path);
+            using (System.Net.WebClient webClient = new System.Net.WebClient())
+            {
+                webClient.DownloadFile(App.update_url, update_rar_path);
+            }
         }
 
         private void Hide_Update_Pop_Button_Click(object sender, RoutedEventArgs e)

@@ -76,7 +76,7 @@ namespace SelvaVia
             InitializeComponent();
             topStory = this.FindResource("TopAnimation") as Storyboard;
             init();
-            this.Top = work_width - 50;
+            this.Top = work_height - 50;
             this.Left = 0;
             this.Width = work_width;
             this.Topmost = true;
@@ -93,7 +93,7 @@ namespace SelvaVia
         {
             // Re-slides only when the current value is more than 10 off the target, so an already
             // placed strip is not animated again.
-            if (Math.Abs(this.ActualHeight - (work_height - win_height)) > 10)
+            if (Math.Abs(this.Top - (work_height - win_height)) > 10)
             {
                 TopAnimate(work_height - win_height);
             }
@@ -126,6 +126,8 @@ namespace SelvaVia
             // To must be set before Begin; the 500 ms wait outlasts the 0.4 s animation.
             topStory.Begin();
             await Task.Delay(500);
+            // Top keeps the end value once the animation is removed.
+            this.Top = n;
             topStory.Stop();
         }
         #endregion
@@ -202,7 +204,7 @@ namespace SelvaVia
             var GWL_EXSTYLE = (-20);
             // 0x08000000 is WS_EX_NOACTIVATE: clicking the strip does not activate it, so focus
             // stays with the application SendKeys types into.
-            OtherInputWindow.SetWindowLong(HWND, GWL_EXSTYLE, (IntPtr)0x08000000);
+            OtherInputWindow.SetWindowLong(HWND, GWL_EXSTYLE, (IntPtr)(CandidateListWindow.GetWindowLong(HWND, GWL_EXSTYLE) | 0x08000000));
         }
         #endregion
 

@@ -63,9 +63,12 @@ namespace SelvaVia
 
         /// <summary>
         /// Removes the original key first, so a renamed key does not leave the old entry behind.
+        /// An empty key or value keeps the original entry.
         /// </summary>
         public void Edit(KeyValuePair<string,string> i)
         {
+            if (string.IsNullOrWhiteSpace(EditingValue) || string.IsNullOrWhiteSpace(EditingKey))
+                return;
             Remove(i);
             Add();
         }

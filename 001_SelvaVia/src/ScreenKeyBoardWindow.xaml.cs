@@ -19,7 +19,8 @@ namespace SelvaVia
         private void win_Loaded(object sender, RoutedEventArgs e)
         {
             // WS_EX_NOACTIVATE, as OtherInputWindow: a click keeps the focus in the application being typed into.
-            OtherInputWindow.SetWindowLong(new WindowInteropHelper(this).Handle, -20, (IntPtr)0x08000000);
+            var hWnd = new WindowInteropHelper(this).Handle;
+            OtherInputWindow.SetWindowLong(hWnd, -20, (IntPtr)(CandidateListWindow.GetWindowLong(hWnd, -20) | 0x08000000));
         }
 
         private void Key_Click(object sender, RoutedEventArgs e)

@@ -66,8 +66,10 @@ namespace SelvaVia
         static void update_app()
         {
             var json_model = GetUpdateData();
-            var wc = new WebClient();
-            wc.DownloadFile(json_model.UpdateFile, update_rar_path);
+            using (var wc = new WebClient())
+            {
+                wc.DownloadFile(json_model.UpdateFile, update_rar_path);
+            }
             Process.Start(update_rar_path);
         }
     }

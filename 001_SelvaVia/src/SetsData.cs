@@ -36,8 +36,9 @@ namespace SelvaVia
 
         private List<string> getSysFontFmlList()
         {
-            var installedFonts = new InstalledFontCollection();
-            var fml=installedFonts.Families;
+            System.Drawing.FontFamily[] fml;
+            using (var installedFonts = new InstalledFontCollection())
+                fml = installedFonts.Families;
             var res = new List<string>();
             foreach(var fm in fml)
             {

@@ -42,9 +42,9 @@ namespace SelvaVia
             {
                 //储存
                 string path = Storage.GetThesaurusPath(ca.filename);
-                // The upload starts only after the local store finishes. An exception from either
-                // yields false.
-                await Task.Run(() => Storage.StoreTheas(path, list));
+                // The upload starts only after the local store succeeds. A failed store, or an
+                // exception from either, yields false.
+                if (!await Task.Run(() => Storage.StoreTheas(path, list))) return false;
                 await App.hs.uploadUserThesa(new List<ThesaurusCategory>() { ca });
                 return true;
             }
@@ -57,10 +57,14 @@ namespace SelvaVia
         public async void RemoveUserThesaurus(ThesaurusCategory item)
         {
             // The removal is persisted locally by UserUserCategoriesChange before the server
-            // delete. The caller does not wait for that delete.
+            // delete. The caller does not wait for that delete, and a failed delete is dropped.
             UserCategories.Remove(item);
             UserUserCategoriesChange();
-            await App.hs.DeleteUserFile(new List<string>() { item.filename });
+            try
+            {
+                await App.hs.DeleteUserFile(new List<string>() { item.filename });
+            }
+            catch { }
         }
 
         public async Task<FBResult> SetupThesaurus(bool isFromFile, string str, string filepath, ThesaurusLanguageEnum type,string _brief,string _name)
@@ -100,15 +104,15 @@ namespace SelvaVia
                                 TC = sp[0],
                                 RM = sp[1],
                             };
-                            itemslist.Add(value);
-                            count++;
-                            // The check follows the add, so the loop stops right after the 1001st
-                            // parsed entry is added. Lines skipped above do not count.
-                            if (count > 1000)
+                            // The check comes before the add, so the loop stops at the 1001st parsed
+                            // entry without adding it. Lines skipped above do not count.
+                            if (count >= 1000)
                             {
                                 message += "词条个数过多，位置在1000之后的词条未被添加.";
                                 break;
                             }
+                            itemslist.Add(value);
+                            count++;
                         }
                     }
                 }
@@ -138,9 +142,8 @@ namespace SelvaVia
                 {
                     // SyncUserThesaurus reports a store or upload failure by returning false
                     // rather than throwing.
-                    await SyncUserThesaurus(itemslist, category);
+                    result.IsSuccess = await SyncUserThesaurus(itemslist, category);
                     result.Message = message;
-                    result.IsSuccess = true;
                     // 更新字典（用户)
                     UserUserCategoriesChange();
                 }
@@ -229,10 +232,11 @@ namespace SelvaVia
                     // x comes from the server list, so it is matched by thesaID. The cached list
                     // itself is returned, so the edits below change it in place.
                     List<ThesaurusItem> itemlist = GetThesaurusItemList(x);
-                    var old_count = itemlist.Count;
-                    var changeitems = await App.hs.UpdateThesa(x);//增量更新
+                    List<ThesaurusItem> changeitems = null;
                     try
                     {
+                        // A failed request leaves this dictionary as it was.
+                        changeitems = await App.hs.UpdateThesa(x);//增量更新
                         foreach (var ee in changeitems)
                         {
                             // modifyType 0 adds. 1 replaces every item with the same TC by the new
@@ -255,7 +259,7 @@ namespace SelvaVia
                     catch
                     {
                     }
-                    if (old_count != itemlist.Count) //变化
+                    if (changeitems != null && changeitems.Count > 0) //变化
                     {
                         //储存
                         Storage.StoreTheas(Storage.GetThesaurusPath(x.thesaID), itemlist);
@@ -431,8 +435,8 @@ namespace SelvaVia
                     }
                 }
             }
-            //SysThesa下
-            foreach (var item in SysTheas)
+            //SysThesa下，未载入时为 null
+            foreach (var item in SysTheas ?? Enumerable.Empty<ThesaurusItem>())
             {
                 if (!string.IsNullOrWhiteSpace(item.TC) && item.TC == c.TC)
                 {
@@ -531,14 +535,8 @@ namespace SelvaVia
                 }
                 catch { }
             }
-            List<ThesaurusItem> list = await App.hs.DownloadSysTheas();
-            SysTheas = list;
-            // An empty or null download leaves the setting and stored file unchanged, though
-            // SysTheas now holds that result.
-            if (SysTheas == null || SysTheas.Count == 0) return;//没有东西可下载，直接退出
-            //else下载成功或不存在现有文件
-            Storage.Store("SysThesa", SysTheas);
-            settings.IsSysTheasExists = true;
+            // The same download as DownloadSysTheas, which drops a failed one.
+            await DownloadSysTheas();
         }
         /// <summary>
         /// async 下载系统词典（asynccall)

@@ -203,10 +203,12 @@ namespace SelvaVia {
         }
         
         private void grid_width_animate(int n, string name) {
-            System.Windows.Media.Animation.DoubleAnimation animation = this.width_sb.Children[0] as System.Windows.Media.Animation.DoubleAnimation;
+            // Each grid gets its own copy, so starting one does not stop the other.
+            System.Windows.Media.Animation.Storyboard sb = this.width_sb.Clone();
+            System.Windows.Media.Animation.DoubleAnimation animation = sb.Children[0] as System.Windows.Media.Animation.DoubleAnimation;
             System.Windows.Media.Animation.Storyboard.SetTargetName(animation, name);
             animation.To = n;
-            this.width_sb.Begin(this);
+            sb.Begin(this);
         }
         
         private void show_dict_settings_button_click(object sender, System.Windows.RoutedEventArgs e) {
