@@ -455,14 +455,8 @@ namespace SelvaVia
             return tempList;
         }
 
-        /// <summary>
-        /// word and input hold the last query; each task is handed its own.
-        /// </summary>
-        string word { get; set; }
-        string input { get; set; }
         public async Task<string> GetExplanationAsync(string input)
         {
-            word = input;
             Task<string> task = new Task<string>(() => get_explanation(input));
             task.Start();
             string re = await task;
@@ -472,14 +466,12 @@ namespace SelvaVia
 
         public string GetExplanation(string input)
         {
-            word = input;
             return get_explanation(input);
         }
 
 
         public async Task<List<string>> GetWordsAsync(string _input)
         {
-            input = _input;
             Task<List<string>> task = new Task<List<string>>(() => get_words(_input));
             task.Start();
             List<string> re = await task;
@@ -488,7 +480,6 @@ namespace SelvaVia
 
         public List<string> GetWords(string _input)
         {
-            input = _input;
             return get_words(_input);
         }
 
