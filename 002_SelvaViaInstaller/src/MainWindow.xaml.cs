@@ -33,10 +33,10 @@ namespace SelvaVia_Installer
         {
             InitializeComponent();
 
-            d.Tick += D_Tick;
+            slideTimer.Tick += slideTimer_Tick;
             // Each slide shows for 3.5 s.
-            d.Interval = new TimeSpan(0, 0, 0, 3, 500);
-            d.Start();
+            slideTimer.Interval = new TimeSpan(0, 0, 0, 3, 500);
+            slideTimer.Start();
 
             // DataContext is this window, so the msg, nprograss and PrograssString bindings
             // resolve here. The install starts straight from the constructor.
@@ -60,7 +60,7 @@ namespace SelvaVia_Installer
         
         public async void BeginInstall()
         {
-            await intallmain();
+            await installmain();
             isNormalClose = true;
             if (isSuccessInstall)
             {
@@ -100,16 +100,16 @@ namespace SelvaVia_Installer
         /// </summary>
         string ime32 = @"""c:\Program Files\SelvaVia\IME\FB_IME32.dll""";
         string ime64 = @"""c:\Program Files\SelvaVia\IME\FB_IME64.dll""";
-        Boolean ev_type = Environment.Is64BitOperatingSystem;
+        Boolean is64BitSystem = Environment.Is64BitOperatingSystem;
 
-        DispatcherTimer d = new DispatcherTimer();
+        DispatcherTimer slideTimer = new DispatcherTimer();
 
         Boolean issuccessInstall = true;
         string error_msg = "";
         /// <summary>
         /// Cycles 0, 1, 2, 0. The limit 3 must match the number of FlipView items.
         /// </summary>
-        private void D_Tick(object sender, EventArgs e)
+        private void slideTimer_Tick(object sender, EventArgs e)
         {
             int p = UIFlipView.SelectedIndex;
             p++;
@@ -322,8 +322,8 @@ namespace SelvaVia_Installer
             addremove.SetValue("DisplayName", @"梵语巴利语输入法");
             addremove.SetValue("DisplayVersion",new Version(2,0,0,0));
             addremove.SetValue("Publisher", @"示例软件有限公司");
-            addremove.SetValue("InstallLocation", @app_path);
-            addremove.SetValue("InstallSource", @app_path);
+            addremove.SetValue("InstallLocation", app_path);
+            addremove.SetValue("InstallSource", app_path);
             addremove.SetValue("UninstallString", @"c:\Program Files\SelvaVia\uninstall.exe");
             addremove.Close();
             uninstall.Close();
@@ -336,16 +336,16 @@ namespace SelvaVia_Installer
         /// then registration. Every step reports through issuccessInstall, and the first failure
         /// ends the run. Progress adds 10+30+35+10+15 = 100.
         /// </summary>
-        private async Task intallmain()
+        private async Task installmain()
         {
 
             // When several installed layouts have a culture name containing "en", the last one in
             // the list becomes the current layout.
-            foreach (var input in System.Windows.Forms.InputLanguage.InstalledInputLanguages)
+            foreach (System.Windows.Forms.InputLanguage input in System.Windows.Forms.InputLanguage.InstalledInputLanguages)
             {
-                if (((System.Windows.Forms.InputLanguage)input).Culture.ToString().Contains("en"))
+                if (input.Culture.ToString().Contains("en"))
                 {
-                    System.Windows.Forms.InputLanguage.CurrentInputLanguage = (System.Windows.Forms.InputLanguage)input;
+                    System.Windows.Forms.InputLanguage.CurrentInputLanguage = input;
                 }
             }
 
@@ -440,7 +440,7 @@ namespace SelvaVia_Installer
             try
             {
                 install_ev(vc_32);
-                if (ev_type)
+                if (is64BitSystem)
                 {
                     install_ev(vc_64);
                 }
@@ -495,7 +495,7 @@ namespace SelvaVia_Installer
         private void reg_selvavia()
         {
             reg_ime(ime32);
-            if (ev_type)
+            if (is64BitSystem)
             {
                 reg_ime(ime64);
             }
@@ -571,8 +571,8 @@ namespace SelvaVia_Installer
         private void FlipView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Restarting the timer gives every slide, manual or automatic, a full 3.5 s.
-            d.Stop();
-            d.Start();
+            slideTimer.Stop();
+            slideTimer.Start();
         }
 
         private void installButton_Click(object sender, RoutedEventArgs e)
@@ -587,7 +587,7 @@ namespace SelvaVia_Installer
         /// </summary>
         private async void Storyboard_Completed(object sender, EventArgs e)
         {
-            await intallmain();
+            await installmain();
 
             isNormalClose = true;
             if (isSuccessInstall)
