@@ -95,7 +95,7 @@ namespace UnInstallBrivonorInput
         }
 
         private bool isNormalClose = true;
-        private async Task intallmain()
+        private async Task uninstallmain()
         {
             // The registry is cleared and running copies are killed before the folder is deleted,
             // because files held by a running process cannot be removed.
@@ -349,7 +349,7 @@ namespace UnInstallBrivonorInput
             install_pre_Grid.Visibility = Visibility.Hidden;//初始化卸载界面
             try
             {
-                await intallmain();
+                await uninstallmain();
 
 
             }
@@ -436,7 +436,7 @@ namespace UnInstallBrivonorInput
 
             try
             {
-                await intallmain();
+                await uninstallmain();
 
 
             }
