@@ -49,7 +49,7 @@ namespace SelvaVia
             reset_trans_menu_status();
             // Caps the width at the primary screen width minus one, as SizeToContent.Width lets
             // the window grow with its items.
-            MaxWidth = w;
+            MaxWidth = max_width;
         }
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -95,14 +95,14 @@ namespace SelvaVia
         /// <summary>
         /// Lowest allowed top, for example 995 when the work area is 1040 high.
         /// </summary>
-        double h
+        double max_top
         {
             get
             {
                 return System.Windows.SystemParameters.WorkArea.Height - 45;
             }
         }
-        double w
+        double max_width
         {
             get
             {
@@ -119,7 +119,7 @@ namespace SelvaVia
             top = top / DisplaySettings.Scaling;
             left = left / DisplaySettings.Scaling;
             //观察最下面的坐标是否合适
-            if (top > h) top = h;
+            if (top > max_top) top = max_top;
             //观察最右边的坐标是否合适
             if (left + (ActualWidth) > work_width) left = work_width - (ActualWidth);
             //观察最左边的坐标是否合适

@@ -51,9 +51,9 @@ namespace SelvaVia
             CandidateList = l;
             Notify("CandidateList");
         }
-        int MaxLength { get; set; }
+        int LastPageIndex { get; set; }
         /// <summary>
-        /// Pages run from 0 to MaxLength. Every page but the last takes exactly `length` items, and
+        /// Pages run from 0 to LastPageIndex. Every page but the last takes exactly `length` items, and
         /// the last takes the remainder. For example, 12 items with length 5 give pages of 5, 5 and
         /// 2. Items are renumbered from 1 on each page to match the number keys.
         /// </summary>
@@ -63,7 +63,7 @@ namespace SelvaVia
             {
                 return;
             }
-            if (index != MaxLength)
+            if (index != LastPageIndex)
             {
                 CurrentList = CandidateList.GetRange(index * length, length);
             }
@@ -80,7 +80,7 @@ namespace SelvaVia
             App.cw.SelectZero(CurrentList[0]);
         }
         /// <summary>
-        /// The list must be replaced before MaxLength is computed and before the page index is
+        /// The list must be replaced before LastPageIndex is computed and before the page index is
         /// reset. CurrentSelection is set last so it is clamped against the new page.
         /// </summary>
         public void StartInput(String ip)
@@ -90,7 +90,7 @@ namespace SelvaVia
             updateCandidateList(l);
             InputText = App.thesaurus.Input;
             // Index of the last page. For example, (12 - 1) / 5 = 2.
-            MaxLength = (CandidateList.Count - 1) / length;
+            LastPageIndex = (CandidateList.Count - 1) / length;
             index = 0;
             RefreshCurrentList();
             CurrentSelection = 0;
@@ -296,7 +296,7 @@ namespace SelvaVia
         {
             get
             {
-                return index == MaxLength;
+                return index == LastPageIndex;
             }
         }
         public void ChangeRange(int i)
@@ -315,15 +315,15 @@ namespace SelvaVia
                 }
                 // An out-of-range page is clamped without refreshing, so the current page stays on
                 // screen.
-                if (index < 0 || index > MaxLength)
+                if (index < 0 || index > LastPageIndex)
                 {
                     if (index < 0)
                     {
                         index = 0;
                     }
-                    if (index > MaxLength)
+                    if (index > LastPageIndex)
                     {
-                        index = MaxLength;
+                        index = LastPageIndex;
                     }
                 }
                 else

@@ -32,7 +32,7 @@ namespace SelvaVia
             }
         }
 
-        public void SentScreenKB(string ts)
+        public void SendScreenKB(string ts)
         {
             if (CurrentClientSocket == null)
             {

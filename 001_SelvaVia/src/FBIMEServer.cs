@@ -37,7 +37,7 @@ namespace SelvaVia
 
         public AppSettings settings { get { return App.settings; } }
 
-        int myProt = 1337;
+        int myPort = 1337;
         SC_Chat log = App.SC_Log;
 
         private bool isshow=false;//是否显示输入窗口
@@ -52,7 +52,7 @@ namespace SelvaVia
             // throws if port 1337 is already taken, so construction fails.
             IPAddress ip = IPAddress.Parse(GetLocalIp());
             Socket sc = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            sc.Bind(new IPEndPoint(ip, myProt));
+            sc.Bind(new IPEndPoint(ip, myPort));
             sc.Listen(100);
             serverSocket = sc;
             // Accept blocks, so the accept loop runs on its own task and the constructor returns

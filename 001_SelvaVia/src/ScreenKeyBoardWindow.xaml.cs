@@ -25,7 +25,7 @@ namespace SelvaVia
 
         private void Key_Click(object sender, RoutedEventArgs e)
         {
-            App.FBSV.SentScreenKB((sender as Button).Content.ToString());
+            App.FBSV.SendScreenKB((sender as Button).Content.ToString());
         }
     }
 }

@@ -20,7 +20,7 @@ namespace SelvaVia
         /// Columns are romanised vowel, independent letter and dependent sign. "a" has an empty
         /// sign because the consonant already carries it.
         /// </summary>
-        private static String[,] yy =
+        private static String[,] vowels =
         {
         { "a",   "अ", "" },
         { "ā",   "आ", "ा" },
@@ -70,7 +70,7 @@ namespace SelvaVia
         /// Columns are romanised syllable with inherent a, consonant letter, and consonant with
         /// virama.
         /// </summary>
-        private static String[,] fy =
+        private static String[,] consonants =
         {
         { "ka",   "क",  "क्" },
         { "kha",   "ख", "ख्" },
@@ -137,19 +137,19 @@ namespace SelvaVia
         {
             // Length counts every element of the 2-D array, so dividing by the column count gives
             // the row count.
-            for (int i = 0; i < fy.Length / 3; i++)
+            for (int i = 0; i < consonants.Length / 3; i++)
             {
 
                 // Drops the trailing "a": "kha" becomes "kh".
-                String temp = fy[i, 0].Remove(fy[i, 0].Length - 1, 1);
+                String temp = consonants[i, 0].Remove(consonants[i, 0].Length - 1, 1);
                 // Starts at 1 because row 0's empty sign would only repeat rule3. Example: "kh" +
                 // "ā" maps to "ख" + "ा".
-                for (int j = 1; j < yy.Length / 3; j++)
+                for (int j = 1; j < vowels.Length / 3; j++)
                 {
                     tc_rm rule1 = new tc_rm
                     {
-                        rm = temp + yy[j, 0],
-                        tc = fy[i, 1] + yy[j, 2]
+                        rm = temp + vowels[j, 0],
+                        tc = consonants[i, 1] + vowels[j, 2]
                     };
                     ruleList.Add(rule1);
                 }
@@ -160,13 +160,13 @@ namespace SelvaVia
                 tc_rm rule2 = new tc_rm
                 {
                     rm = temp,
-                    tc = fy[i, 2]
+                    tc = consonants[i, 2]
                 };
 
                 tc_rm rule3 = new tc_rm
                 {
-                    rm = fy[i, 0],
-                    tc = fy[i, 1]
+                    rm = consonants[i, 0],
+                    tc = consonants[i, 1]
                 };
 
                 ruleList.Add(rule2);
@@ -174,13 +174,13 @@ namespace SelvaVia
 
 
             }
-            for (int i = 0; i < yy.Length / 3; i++)
+            for (int i = 0; i < vowels.Length / 3; i++)
             {
 
                 tc_rm rule = new tc_rm
                 {
-                    rm = yy[i, 0],
-                    tc = yy[i, 1]
+                    rm = vowels[i, 0],
+                    tc = vowels[i, 1]
                 };
                 ruleList.Add(rule);
             }
@@ -246,12 +246,12 @@ namespace SelvaVia
                 {
                     // Row 0 is skipped since StartsWith("") is always true. Every dependent sign
                     // is one char long, so removing one char consumes it exactly.
-                    for (int j = 1; j < yy.Length / 3; j++)
+                    for (int j = 1; j < vowels.Length / 3; j++)
                     {
-                        if (input.StartsWith(yy[j, 2]))
+                        if (input.StartsWith(vowels[j, 2]))
                         {
                             legalTag = true;
-                            res += yy[j, 0];
+                            res += vowels[j, 0];
                             input = input.Remove(0, 1);
                             break;
                         }
