@@ -195,12 +195,12 @@ namespace SelvaVia
                         continue;
                     }
 
-                    bool isNew = false;
-                    // Only when isNew is true is the returned object kept and bound to the saved
+                    bool isRead = false;
+                    // Only when isRead is true is the returned object kept and bound to the saved
                     // entry. Otherwise a fresh Mdx is opened from the path.
-                    Mdx dict = Mdx.GetMdx(this_dict, ref isNew);
+                    Mdx dict = Mdx.GetMdx(this_dict, ref isRead);
 
-                    if (!isNew)
+                    if (!isRead)
                     {
                         dict = new Mdx(this_dict.path);
                     }

@@ -33,12 +33,12 @@ namespace SelvaVia.dict
         }
 
         /// <summary>
-        /// 打开保存的词典，isNew 为读取成功
+        /// 打开保存的词典，isRead 为读取成功
         /// </summary>
-        public static Mdx GetMdx(DictTableBase table, ref bool isNew)
+        public static Mdx GetMdx(DictTableBase table, ref bool isRead)
         {
             Mdx mdx = new Mdx(table.path);
-            isNew = mdx.IsGetInfo;
+            isRead = mdx.IsGetInfo;
             return mdx;
         }
 

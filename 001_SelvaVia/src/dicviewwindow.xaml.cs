@@ -212,10 +212,10 @@ namespace SelvaVia {
         }
         
         private void show_dict_settings_button_click(object sender, System.Windows.RoutedEventArgs e) {
-            this.Hide_DictSettingsGrid();
+            this.Show_DictSettingsGrid();
         }
         
-        private void Hide_DictSettingsGrid() {
+        private void Show_DictSettingsGrid() {
             double width = this.ActualWidth - this.LoadedDictListGrid.Width - 12d;
             this.grid_width_animate((int)width, this.UIDictSetName);
         }
@@ -307,7 +307,7 @@ namespace SelvaVia {
         private void _resizeTimer_Tick(object sender, System.EventArgs e) {
             this._resizeTimer.IsEnabled = false;
             if (this.DictSettingsGrid.Width > 1d) {
-                this.Hide_DictSettingsGrid();
+                this.Show_DictSettingsGrid();
             }
         }
         
