@@ -262,14 +262,14 @@ namespace SelvaVia
             var dict = await Get<FBHttp<Object>>("/sms/sendregistercode", paramList);
         }
 
-        public async Task<T> Get<T>(String url, List<KeyValuePair<string, string>> l) where T : class
+        public async Task<T> Get<T>(String url, List<KeyValuePair<string, string>> paramList) where T : class
         {
             try
             {
                 var responseString = "";
-                if (l != null)
+                if (paramList != null)
                 {
-                    var content = new FormUrlEncodedContent(l);
+                    var content = new FormUrlEncodedContent(paramList);
                     responseString = await content.ReadAsStringAsync();
                 }
                 var request = string.Format("{0}{1}", baseUri, url);
@@ -998,14 +998,9 @@ namespace SelvaVia
 
 
 
-        #region 骨架代码
-
         private string getPCid()
         {
             return "pc005";
         }
-
-
-        #endregion
     }
 }

@@ -51,7 +51,7 @@ namespace SelvaVia
         readonly int AutoTestSecond = 4;
 
         static readonly string update_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Updater.exe");
-        static readonly string update_rar_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UpdaterFile.exe");
+        static readonly string update_exe_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UpdaterFile.exe");
 
         public MainWindow()
         {
@@ -780,7 +780,7 @@ namespace SelvaVia
 
             await System.Threading.Tasks.Task.Delay(500);
 
-            System.Diagnostics.Process.Start(update_rar_path, App.version.ToString());
+            System.Diagnostics.Process.Start(update_exe_path, App.version.ToString());
             System.Windows.Application.Current.Shutdown();
 
         }
@@ -789,7 +789,7 @@ namespace SelvaVia
         {
             using (System.Net.WebClient webClient = new System.Net.WebClient())
             {
-                webClient.DownloadFile(App.update_url, update_rar_path);
+                webClient.DownloadFile(App.update_url, update_exe_path);
             }
         }
 

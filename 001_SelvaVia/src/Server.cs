@@ -50,7 +50,7 @@ namespace SelvaVia
         }
 
         public static string Update_Msg { get; set; }
-        static readonly string update_rar_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UpdateFile.exe");
+        static readonly string update_exe_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UpdateFile.exe");
         public static void AutoUpdate()
         {
             try
@@ -68,9 +68,9 @@ namespace SelvaVia
             var json_model = GetUpdateData();
             using (var wc = new WebClient())
             {
-                wc.DownloadFile(json_model.UpdateFile, update_rar_path);
+                wc.DownloadFile(json_model.UpdateFile, update_exe_path);
             }
-            Process.Start(update_rar_path);
+            Process.Start(update_exe_path);
         }
     }
 }

@@ -68,9 +68,9 @@ namespace SelvaVia
         }
         public static void CopyImage(string img)
         {
-            Move(img, UserImagePath);
+            CopyFile(img, UserImagePath);
         }
-        public static void Move(string srcPath, string desPath)
+        public static void CopyFile(string srcPath, string desPath)
         {
             try
             {
@@ -102,7 +102,7 @@ namespace SelvaVia
             try
             {
                 string data = System.IO.File.ReadAllText(path);
-                data = Derypt(data);
+                data = Decrypt(data);
                 return JsonConvert.DeserializeObject<T>(data);
             }
             catch
@@ -116,7 +116,7 @@ namespace SelvaVia
             var tt = ProtectedData.Protect(bs.GetBytes(text), null, DataProtectionScope.LocalMachine);
             return Convert.ToBase64String(tt);
         }
-        public static string Derypt(string text)
+        public static string Decrypt(string text)
         {
             UnicodeEncoding bs = new UnicodeEncoding();
             var tt = Convert.FromBase64String(text);

@@ -11,7 +11,7 @@ namespace SelvaVia
         public List<CandidateItem> list { get; set; }
     }
 
-    public class tt11
+    public class TextReplaceItem
     {
         public string txtInput { get; set; }
         public string txtOutput { get; set; }
@@ -29,16 +29,16 @@ namespace SelvaVia
             Storage.Store(Storage.FileNameRecentlyInputDict, RecentlyInputDict);
         }
         public Dictionary<string, string> TextReplaceDict { get; set; }
-        public List<tt11> TextReplaceDictJson
+        public List<TextReplaceItem> TextReplaceDictJson
         {
             get
             {
                 try
                 {
-                    var list = new List<tt11>();
+                    var list = new List<TextReplaceItem>();
                     foreach (var kv in TextReplaceDict)
                     {
-                        var tmpmodel = new tt11() { txtInput = kv.Key, txtOutput = kv.Value };
+                        var tmpmodel = new TextReplaceItem() { txtInput = kv.Key, txtOutput = kv.Value };
                         list.Add(tmpmodel);
                     }
                     return list;
@@ -46,17 +46,17 @@ namespace SelvaVia
                 catch { return null; }
             }
         }
-        System.Windows.Threading.DispatcherTimer save_lru_tmer = new DispatcherTimer(DispatcherPriority.Background, System.Windows.Application.Current.Dispatcher) { Interval = new TimeSpan(1, 0, 0) };
+        System.Windows.Threading.DispatcherTimer save_lru_timer = new DispatcherTimer(DispatcherPriority.Background, System.Windows.Application.Current.Dispatcher) { Interval = new TimeSpan(1, 0, 0) };
         public Thesaurus()
         {
             for (var i = 0; i < 50; i++) tmpList[i] = new CandidateItem();
             getlru();
             getTRD();
-            save_lru_tmer.Tick += Save_lru_tmer_Tick;
-            save_lru_tmer.Start();
+            save_lru_timer.Tick += Save_lru_timer_Tick;
+            save_lru_timer.Start();
         }
 
-        private void Save_lru_tmer_Tick(object sender, EventArgs e)
+        private void Save_lru_timer_Tick(object sender, EventArgs e)
         {
             SaveLru();
         }

@@ -37,15 +37,15 @@ namespace SelvaVia
             set { isprivate = value; }
         }
 
-        private bool isloacl = false;
+        private bool isLocal = false;
 
         [JsonProperty]
         public bool IsLocal
         {
-            get { return isloacl; }
+            get { return isLocal; }
             set
             {
-                isloacl = value;
+                isLocal = value;
                 // IsLocalStr derives from IsLocal, so its change is announced here.
                 Notify("IsLocalStr");
             }

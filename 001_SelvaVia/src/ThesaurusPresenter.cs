@@ -16,7 +16,7 @@ namespace SelvaVia
     public class ThesaurusPresenter : ViewModel
     {
 
-        private void UserUserCategoriesChange()
+        private void UserCategoriesChanged()
         {
             // Language 0 goes to the FY list and 1 to the BLY list. Other values appear in
             // neither.
@@ -56,10 +56,10 @@ namespace SelvaVia
 
         public async void RemoveUserThesaurus(ThesaurusCategory item)
         {
-            // The removal is persisted locally by UserUserCategoriesChange before the server
+            // The removal is persisted locally by UserCategoriesChanged before the server
             // delete. The caller does not wait for that delete, and a failed delete is dropped.
             UserCategories.Remove(item);
-            UserUserCategoriesChange();
+            UserCategoriesChanged();
             try
             {
                 await App.hs.DeleteUserFile(new List<string>() { item.filename });
@@ -145,7 +145,7 @@ namespace SelvaVia
                     result.IsSuccess = await SyncUserThesaurus(itemslist, category);
                     result.Message = message;
                     // 更新字典（用户)
-                    UserUserCategoriesChange();
+                    UserCategoriesChanged();
                 }
                 catch
                 {
@@ -507,7 +507,7 @@ namespace SelvaVia
         public void init()
         {
             // Categories load before their item lists, which iterate them. isinit keeps
-            // UserUserCategoriesChange from rewriting the file being read. initSysTheas is async
+            // UserCategoriesChanged from rewriting the file being read. initSysTheas is async
             // void, so its download can still be running after isinit is reset.
             isinit = true;
             initCategories();
@@ -561,7 +561,7 @@ namespace SelvaVia
         {
             UserCategories = Storage.Get<List<ThesaurusCategory>>("UserThesaurusCategories.json");
             if (UserCategories == null) UserCategories = new List<ThesaurusCategory>();
-            UserUserCategoriesChange();
+            UserCategoriesChanged();
         }
         private void initUserThesaurusList()
         {
