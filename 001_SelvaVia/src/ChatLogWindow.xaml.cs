@@ -8,12 +8,12 @@ namespace SelvaVia
     /// </summary>
     public partial class ChatLogWindow : Window
     {
-        SC_Chat d { get; set; }
+        SC_Chat chatLog { get; set; }
         public ChatLogWindow()
         {
             InitializeComponent();
-            d = App.SC_Log;
-            DataContext = d;
+            chatLog = App.SC_Log;
+            DataContext = chatLog;
 
             Top = 0;
             // Pins the window to the top edge, with its left edge 300 pixels from the work area's

@@ -18,7 +18,7 @@ namespace SelvaVia
     /// </summary>
     public partial class OtherInputWindow : Window,INotifyPropertyChanged
     {
-        private const int dis = 50;
+        private const int scrollResetDelay = 50;
 
         [DllImport("user32.dll")]  
         public extern static int SetWindowLong(IntPtr hWnd, int index, IntPtr dw);
@@ -37,7 +37,7 @@ namespace SelvaVia
             get;set;
         }
 
-        public AnimateScrollVier mainSrco
+        public AnimateScrollVier mainScrollViewer
         {
             get;
             set;
@@ -63,7 +63,7 @@ namespace SelvaVia
             set { sl = value; Notify("SL"); }
         }
 
-        private string aa = "%^&()~+{}";
+        private string sendKeysSpecialChars = "%^&()~+{}";
         #endregion
 
 
@@ -101,8 +101,8 @@ namespace SelvaVia
             Task get_resource_task = new Task(() => setResource());
             get_resource_task.Start();
             await get_resource_task;
-            await Task.Delay(dis);
-            mainSrco.toStart();
+            await Task.Delay(scrollResetDelay);
+            mainScrollViewer.toStart();
             stateStory(index).Begin();
         }
 
@@ -143,11 +143,11 @@ namespace SelvaVia
             }
             String s = b.Content.ToString();
             String keyString = "";
-            // Characters listed in aa are wrapped in braces so SendKeys types them literally
-            // instead of reading them as modifiers or groups, e.g. "(a)" becomes "{(}a{)}".
+            // Characters listed in sendKeysSpecialChars are wrapped in braces so SendKeys types them
+            // literally instead of reading them as modifiers or groups, e.g. "(a)" becomes "{(}a{)}".
             foreach (char c in s)
             {
-                if (aa.Contains(c))
+                if (sendKeysSpecialChars.Contains(c))
                 {
                     keyString += "{"+c.ToString()+"}";
                 }
@@ -184,17 +184,17 @@ namespace SelvaVia
 
         private void Roll_Left_Button_Click(object sender, RoutedEventArgs e)
         {
-            mainSrco.LineLeft(n_scroll);
+            mainScrollViewer.LineLeft(n_scroll);
         }
 
-        private void Roll_Reft_Button_Click(object sender, RoutedEventArgs e)
+        private void Roll_Right_Button_Click(object sender, RoutedEventArgs e)
         {
-            mainSrco.LineRight(n_scroll);
+            mainScrollViewer.LineRight(n_scroll);
         }
 
         private void mainScrollViewer_Loaded(object sender, RoutedEventArgs e)
         {
-            mainSrco = sender as AnimateScrollVier;
+            mainScrollViewer = sender as AnimateScrollVier;
         }
 
         private void win_Loaded(object sender, RoutedEventArgs e)

@@ -15,7 +15,7 @@ namespace SelvaVia
     {
         public static bool IsOpen = false;
 
-        private double tt;
+        private double startTop;
         SetsData sd = new SetsData();
         public Settings(int index)
         {
@@ -23,20 +23,20 @@ namespace SelvaVia
             this.Topmost = true;
             mainTab.SelectedIndex = index;
             this.Left = (int)SystemParameters.WorkArea.Size.Width - 260 - 3;
-            this.Top = this.tt = (int)SystemParameters.WorkArea.Size.Height - 3;
+            this.Top = this.startTop = (int)SystemParameters.WorkArea.Size.Height - 3;
             this.Name = "Settings";
             this.DataContext = sd;
-            this.TopAnimate(this.tt - 200);
+            this.TopAnimate(this.startTop - 200);
             IsOpen = true;
         }
         private async void TopAnimate(double n)
         {
-            Storyboard ZoomIn = (Storyboard)this.FindResource("TopAnimation");
-            ((DoubleAnimation)ZoomIn.Children[0]).To = n;
-            ZoomIn.Begin();
+            Storyboard topStory = (Storyboard)this.FindResource("TopAnimation");
+            ((DoubleAnimation)topStory.Children[0]).To = n;
+            topStory.Begin();
             await Task.Delay(500);
             this.Top = n;
-            ZoomIn.Stop();
+            topStory.Stop();
         }
         private void win_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {

@@ -47,8 +47,8 @@ namespace SelvaVia
 			frame.Navigate(page);
 			// Each side button is 40 high, so tag 2 puts the marker's top edge at 80. The Account
 			// and Version buttons move it to rows 3 and 4 of the top list.
-			int leftMargin = 40 * page_no;
-			TabBorder.BeginAnimation(MarginProperty, new ThicknessAnimation(new Thickness(0, leftMargin, 0, 0), TimeSpan.FromSeconds(0.3)));
+			int topMargin = 40 * page_no;
+			TabBorder.BeginAnimation(MarginProperty, new ThicknessAnimation(new Thickness(0, topMargin, 0, 0), TimeSpan.FromSeconds(0.3)));
 		}
 
 		private void MetroWindow_Closed(object sender, System.ComponentModel.CancelEventArgs e)

@@ -17,7 +17,7 @@ namespace SelvaVia
             InitializeComponent();
             // The grid edits this list in place; savechange syncs its added, changed and deleted
             // rows.
-            this.dd.ItemsSource = list;
+            this.itemGrid.ItemsSource = list;
             this.Title = item.thesaName;
             this.Thesa = item;
         }

@@ -41,7 +41,7 @@ namespace SelvaVia
         {
             InitializeComponent();
             this.DataContext = this;
-            this.U1Text.Focus();
+            this.MobilePhoneText.Focus();
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
