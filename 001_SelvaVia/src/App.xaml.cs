@@ -223,7 +223,7 @@ $ ¥ € $ ¢ £ ₩
             catch (Exception err) { ShowMsg(err.Message); }
             try
             {
-                var success = await auto_update();
+                await auto_update();
             }
             catch (Exception) { }
             await sync_cloud_data();
@@ -234,13 +234,12 @@ $ ¥ € $ ¢ £ ₩
             settings.IsONUpdate = true;
             settings.UpdateStatus = "正在检查版本状态";
             await Task.Delay(1500);
-            var http_result = await hs.GetLatestVersionInfo();
-            if (http_result == null)
+            var info = await hs.GetLatestVersionInfo();
+            if (info == null)
             {
                 settings.IsONUpdate = false;
                 return false;
             }
-            var info = http_result as http_latest_verion;
             var latest_version = info.version;
             if (version < latest_version)
             {

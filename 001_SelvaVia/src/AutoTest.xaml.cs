@@ -86,10 +86,9 @@ namespace SelvaVia
 
 
             await Task.Delay(20);
-            string tempInput = input;
-            for (int i=0;i<tempInput.Length;i++)
+            for (int i=0;i<input.Length;i++)
             {
-                char temp1 = tempInput[i];
+                char temp1 = input[i];
                 string temp2 = temp1.ToString() ?? "";
                 // SendKeys treats symbols such as "~" and "+" as special codes, so only letters go
                 // through it and other characters are typed directly.
@@ -112,11 +111,10 @@ namespace SelvaVia
             Keyboard.Release(Key.LeftShift);
             Keyboard.Release(Key.D);
             WinForms.SendKeys.SendWait("   ");
-            tempInput = input;
 
-            for (int i=0;i<tempInput.Length;i++)
+            for (int i=0;i<input.Length;i++)
             {
-                char temp1 = tempInput[i];
+                char temp1 = input[i];
                 string temp2 = temp1.ToString() ?? "";
                 if (char.IsLetter(temp1))
                 {
@@ -213,8 +211,7 @@ namespace SelvaVia
         /// <returns></returns>
         public bool IncorrectFilter(object o)
         {
-            FBTest temp_fw = (o as FBTest);
-            return !temp_fw.IsRight;
+            return !(o as FBTest).IsRight;
         }
         /// <summary>
         /// 抽取全部项目

@@ -28,12 +28,11 @@ namespace SelvaVia
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
            // get the window handle
-           var wih = new System.Windows.Interop.WindowInteropHelper(this);
+            var windowHandle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             // The no-activate bit is added to the extended style the window already has.
-            var windowHandle = wih.Handle;
 
             // calculate extended window style bits
-            int extendedWindowStyleBits = GetWindowLong(windowHandle, -20) | unchecked((int)0x08000000);
+            int extendedWindowStyleBits = GetWindowLong(windowHandle, -20) | 0x08000000;
 
             // set new style
             SetWindowLong(windowHandle, -20, (IntPtr)extendedWindowStyleBits);

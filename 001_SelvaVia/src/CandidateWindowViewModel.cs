@@ -86,8 +86,7 @@ namespace SelvaVia
         public void StartInput(String ip)
         {
             isEndInput = false;
-            var l = App.thesaurus.Query(ip);
-            updateCandidateList(l);
+            updateCandidateList(App.thesaurus.Query(ip));
             InputText = App.thesaurus.Input;
             // Index of the last page. For example, (12 - 1) / 5 = 2.
             LastPageIndex = (CandidateList.Count - 1) / length;
@@ -238,8 +237,7 @@ namespace SelvaVia
             // The choice is recorded in the thesaurus before the text is sent. The indexer picks
             // TC for InputType 1 and RM otherwise.
             App.thesaurus.InputItem(InputText, item);
-            var text = item[App.settings.InputType];
-            sendInput(text);
+            sendInput(item[App.settings.InputType]);
         }
         void sendInput(string input)
         {

@@ -211,8 +211,7 @@ namespace SelvaVia
 
                     // Each mdx CSS is appended to the shared head that is prepended to every
                     // explanation.
-                    string css_file = dict.GetCss();
-                    HeadHtmlText += css_file;//添加css文件的效果
+                    HeadHtmlText += dict.GetCss();//添加css文件的效果
                     list.Add(dict);
                 }
                 else
@@ -459,8 +458,7 @@ namespace SelvaVia
         {
             Task<string> task = new Task<string>(() => get_explanation(input));
             task.Start();
-            string re = await task;
-            return re;
+            return await task;
         }
 
 
@@ -474,8 +472,7 @@ namespace SelvaVia
         {
             Task<List<string>> task = new Task<List<string>>(() => get_words(_input));
             task.Start();
-            List<string> re = await task;
-            return re;
+            return await task;
         }
 
         public List<string> GetWords(string _input)

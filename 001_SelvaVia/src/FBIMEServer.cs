@@ -128,8 +128,7 @@ namespace SelvaVia
 
                 if (msg[0] != 0 && !string.IsNullOrWhiteSpace(message))
                 {
-                    var s_m_g = new SocketMsg() { msg = message, socket = client };
-                    handleClientMsg(s_m_g);
+                    handleClientMsg(new SocketMsg() { msg = message, socket = client });
                 }
             }
 

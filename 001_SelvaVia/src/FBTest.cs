@@ -84,8 +84,7 @@ namespace SelvaVia
             set 
             {
                 ime_fw = value;
-                bool temp = (ime_fw == Fw);
-                IsFWRight = temp;
+                IsFWRight = (ime_fw == Fw);
             } 
         }
     }

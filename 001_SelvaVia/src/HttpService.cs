@@ -519,8 +519,7 @@ namespace SelvaVia
             if (!checkResult(result)) return null;
             if (result.ContainsKey("isExist"))
             {
-                bool isExist = result["isExist"] == "1";
-                return isExist;
+                return result["isExist"] == "1";
             }
 
             MessageBox.Show("服务器访问失败");
@@ -758,8 +757,7 @@ namespace SelvaVia
             if (result == null) return null;
             try
             {
-                var wordList = JsonConvert.DeserializeObject<List<http_dict_keys>>(result["wordList"].ToString());
-                return wordList;
+                return JsonConvert.DeserializeObject<List<http_dict_keys>>(result["wordList"].ToString());
             }
             catch (Exception e)
             {
@@ -829,8 +827,7 @@ namespace SelvaVia
             var dict = new Dictionary<string, object>();
 
             dict["userID"] = user.userID;
-            var result = await Post<http_ftp>(url, dict);
-            FTP = result;
+            FTP = await Post<http_ftp>(url, dict);
         }
         public async Task GetConvert()
         {
@@ -849,9 +846,7 @@ namespace SelvaVia
         {
             //返回梵语和巴利语的base数据
             string lanList = "梵语,巴利语";
-            var temp_cat = await GetDictBaseInfoAsync(lanList, 2);
-
-            return temp_cat;
+            return await GetDictBaseInfoAsync(lanList, 2);
         }
 
         public async Task<List<ThesaurusItem>> DownloadSysTheas()
@@ -886,8 +881,7 @@ namespace SelvaVia
             var str_cat = result["thesaInfo"].ToString();
             try
             {
-                var ob_cat = JsonConvert.DeserializeObject<List<ThesaurusCategory>>(str_cat);
-                return ob_cat;
+                return JsonConvert.DeserializeObject<List<ThesaurusCategory>>(str_cat);
             }
             catch
             { return null; }
@@ -943,8 +937,7 @@ namespace SelvaVia
 
             try
             {
-                var entryList = await Task.Run(() => { return JsonConvert.DeserializeObject<List<ThesaurusItem>>(dict_str.ToString()); });
-                return entryList;
+                return await Task.Run(() => { return JsonConvert.DeserializeObject<List<ThesaurusItem>>(dict_str.ToString()); });
             }
             catch
             {
@@ -966,8 +959,7 @@ namespace SelvaVia
             catch { }
             try
             {
-                var entryList = await Task.Run(() => { return JsonConvert.DeserializeObject<List<ThesaurusItem>>(dict_str.ToString()); });
-                return entryList;
+                return await Task.Run(() => { return JsonConvert.DeserializeObject<List<ThesaurusItem>>(dict_str.ToString()); });
             }
             catch
             {

@@ -469,8 +469,7 @@ namespace SelvaVia
         private void win_Loaded(object sender, RoutedEventArgs e)
         {
             //将窗口设为不可激活
-            WindowInteropHelper wih = new WindowInteropHelper(this);
-            IntPtr hWnd = wih.Handle;
+            IntPtr hWnd = new WindowInteropHelper(this).Handle;
             int GWL_EXSTYLE = -20;
             SetWindowLong(hWnd, GWL_EXSTYLE, new IntPtr(CandidateListWindow.GetWindowLong(hWnd, GWL_EXSTYLE) | 0x08000000));
         }

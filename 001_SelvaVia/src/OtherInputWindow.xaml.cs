@@ -199,8 +199,7 @@ namespace SelvaVia
 
         private void win_Loaded(object sender, RoutedEventArgs e)
         {
-            var WndHelper = new System.Windows.Interop.WindowInteropHelper(this);
-            var HWND = WndHelper.Handle;
+            var HWND = new System.Windows.Interop.WindowInteropHelper(this).Handle;
             var GWL_EXSTYLE = (-20);
             // 0x08000000 is WS_EX_NOACTIVATE: clicking the strip does not activate it, so focus
             // stays with the application SendKeys types into.

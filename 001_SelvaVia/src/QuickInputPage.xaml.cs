@@ -158,9 +158,7 @@ namespace SelvaVia
 
         private void RemoveButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            var tmp = (KeyValuePair<string, string>)((sender as Button).DataContext);
-
-            vm.Remove(tmp);
+            vm.Remove((KeyValuePair<string, string>)((sender as Button).DataContext));
         }
     }
 }

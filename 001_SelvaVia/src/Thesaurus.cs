@@ -38,8 +38,7 @@ namespace SelvaVia
                     var list = new List<TextReplaceItem>();
                     foreach (var kv in TextReplaceDict)
                     {
-                        var tmpmodel = new TextReplaceItem() { txtInput = kv.Key, txtOutput = kv.Value };
-                        list.Add(tmpmodel);
+                        list.Add(new TextReplaceItem() { txtInput = kv.Key, txtOutput = kv.Value });
                     }
                     return list;
                 }

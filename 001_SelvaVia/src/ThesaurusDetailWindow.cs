@@ -26,8 +26,7 @@ namespace SelvaVia
         {
             // Disabled during the await so the list stays fixed and no second save starts.
             this.IsEnabled = false;
-            bool re = await App.thesaurusPresenter.SyncUserThesaurus(list, Thesa); 
-            if (re)
+            if (await App.thesaurusPresenter.SyncUserThesaurus(list, Thesa))
             {
 				MessageBox.Show("保存成功");
             }

@@ -335,8 +335,7 @@ namespace SelvaVia
             {
                 // First throws when nothing matches, and the catch turns that into an empty list,
                 // never null.
-                var ret = ThesaurusItems.First(x => x.Key.thesaID == c.thesaID).Value;
-                return ret;
+                return ThesaurusItems.First(x => x.Key.thesaID == c.thesaID).Value;
             }
             catch
             {
@@ -349,8 +348,7 @@ namespace SelvaVia
             {
                 // Unlike GetThesaurusItemList, a missing user dictionary yields null, so callers
                 // must check.
-                var ret = UserThesaurusItems.First(x => x.Key.filename == c.filename).Value;
-                return ret;
+                return UserThesaurusItems.First(x => x.Key.filename == c.filename).Value;
             }
             catch
             {

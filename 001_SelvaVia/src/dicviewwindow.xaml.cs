@@ -163,8 +163,7 @@ namespace SelvaVia {
             if (string.IsNullOrWhiteSpace(text)) {
                 return;
             }
-            System.Collections.Generic.List<string> words = this.dict.GetWords(text);
-            this.WordList = words;
+            this.WordList = this.dict.GetWords(text);
         }
         
         private async void AddDictButton_Click(object sender, System.Windows.RoutedEventArgs e) {
