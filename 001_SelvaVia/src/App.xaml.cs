@@ -173,7 +173,7 @@ $ ¥ € $ ¢ £ ₩
         private string json { get; set; }
         private void init_settings()
         {
-            settings = Storage.Get<AppSettings>("Settings.json");
+            settings = Storage.Get<AppSettings>(Storage.FileNameSettings);
             if (settings == null)
             {
                 settings = new AppSettings();

@@ -524,7 +524,7 @@ namespace SelvaVia
         }
         public void Save()
         {
-            Storage.Store("Settings.json", this);
+            Storage.Store(Storage.FileNameSettings, this);
         }
         bool isshowicon = true;
         string acColorName;

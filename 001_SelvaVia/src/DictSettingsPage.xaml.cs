@@ -44,7 +44,7 @@ namespace SelvaVia
             if (tc.IsLocal)
             {
                 tc.IsLocal = false;
-                Storage.Store("ThesaurusCategories.json", tp.Categories);
+                Storage.Store(Storage.FileNameThesaurusCategories, tp.Categories);
             }
             else
             {

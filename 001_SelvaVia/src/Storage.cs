@@ -10,9 +10,9 @@ namespace SelvaVia
     public static class Storage
     {
         public static readonly string SettingsPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SelvaVia");
-        public static readonly string ThesaurusPath = GetFileDirectory("Thesaurus");
-        public static readonly string CategorisImagePath = GetFileDirectory("CategoryImage");
-        public static readonly string Update_File = GetFileDirectory("SelvaVia_Updater.exe");
+        public static readonly string ThesaurusPath = GetFileDirectory(FolderNameThesaurus);
+        public static readonly string CategorisImagePath = GetFileDirectory(FolderNameThesaurusCategoryImg);
+        public static readonly string Update_File = GetFileDirectory(FileNameLatestVerion);
         public static readonly string UserImagePath = GetFileDirectory("userimage.png");
         public const string FileNameTextReplaceDict = "TextReplaceDict.json";
         public const string FileNameRecentlyInputDict = "RecentlyInputDic.json";

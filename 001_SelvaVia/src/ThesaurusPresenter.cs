@@ -24,7 +24,7 @@ namespace SelvaVia
             UserBLYList = UserCategories.FindAll(x => x.language == 1);
             // During init() this list was just read from the file, so it is written back only for
             // later changes.
-            if (!isinit) Storage.Store("UserThesaurusCategories.json", UserCategories);
+            if (!isinit) Storage.Store(Storage.FileNameUserThesaurusCategories, UserCategories);
             Notify("UserFYList");
             Notify("UserBLYList");
         }
@@ -276,7 +276,7 @@ namespace SelvaVia
                 // update loop read by thesaID.
                 item.filename = item.thesaID;
             }
-            await Task.Run(() => Storage.Store("ThesaurusCategories.json", Categories));
+            await Task.Run(() => Storage.Store(Storage.FileNameThesaurusCategories, Categories));
             // DownloadSysTheas swallows its own errors, so the notify and re-enable below still
             // run.
             await DownloadSysTheas();
@@ -314,7 +314,7 @@ namespace SelvaVia
             if (flag)
             {
                 item.IsLocal = true;
-                await Task.Run(() => Storage.Store("ThesaurusCategories.json", Categories));
+                await Task.Run(() => Storage.Store(Storage.FileNameThesaurusCategories, Categories));
             }
             else
             {
@@ -322,7 +322,7 @@ namespace SelvaVia
                 Msg = string.Format("an error occured,ReDownload,or Connect us.");
                 await Task.Delay(5000);
             }
-            await Task.Run(() => Storage.Store("ThesaurusCategories.json", Categories));
+            await Task.Run(() => Storage.Store(Storage.FileNameThesaurusCategories, Categories));
             IsEnableInput = true;
         }
 
@@ -446,8 +446,8 @@ namespace SelvaVia
 
         private System.Net.WebClient client = new System.Net.WebClient();
 
-        public static readonly string FilePathCategorisImagePath = Storage.GetFileDirectory("CategoryImage");
-        public static readonly string FilePathThesaurus = Storage.GetFileDirectory("Thesaurus");
+        public static readonly string FilePathCategorisImagePath = Storage.GetFileDirectory(Storage.FolderNameThesaurusCategoryImg);
+        public static readonly string FilePathThesaurus = Storage.GetFileDirectory(Storage.FolderNameThesaurus);
         public const string defaultCategorisImagePath = "pack://application:,,,/SelvaVia;component/icon1.0/logo.png";
 
         private List<ThesaurusCategory> categories;
@@ -528,7 +528,7 @@ namespace SelvaVia
             {
                 try
                 {
-                    SysTheas = Storage.Get<List<ThesaurusItem>>("SysThesa");
+                    SysTheas = Storage.Get<List<ThesaurusItem>>(Storage.FileNameSysTheas);
                     return;//结束
                 }
                 catch { }
@@ -547,7 +547,7 @@ namespace SelvaVia
                 SysTheas = list;
                 if (SysTheas == null || SysTheas.Count == 0) return;//没有东西可下载，直接退出
                 //else下载成功或不存在现有文件
-                Storage.Store("SysThesa", SysTheas);
+                Storage.Store(Storage.FileNameSysTheas, SysTheas);
                 settings.IsSysTheasExists = true;
             }
             catch
@@ -557,7 +557,7 @@ namespace SelvaVia
         }
         private void initUserCategories()
         {
-            UserCategories = Storage.Get<List<ThesaurusCategory>>("UserThesaurusCategories.json");
+            UserCategories = Storage.Get<List<ThesaurusCategory>>(Storage.FileNameUserThesaurusCategories);
             if (UserCategories == null) UserCategories = new List<ThesaurusCategory>();
             UserCategoriesChanged();
         }
@@ -578,7 +578,7 @@ namespace SelvaVia
         }
         private void initCategories()
         {
-            Categories = Storage.Get<List<ThesaurusCategory>>("ThesaurusCategories.json");
+            Categories = Storage.Get<List<ThesaurusCategory>>(Storage.FileNameThesaurusCategories);
             if (Categories == null)
                 Categories = new List<ThesaurusCategory>();
         }
